@@ -13,9 +13,6 @@ internal static class ApplicationConfiguration
     {
         Application.EnableVisualStyles();
         Application.SetCompatibleTextRenderingDefault(false);
-        // SystemAware scales by the primary monitor's DPI at startup and does not rescale when a
-        // window moves to a monitor with different DPI.
-        Application.SetHighDpiMode(HighDpiMode.SystemAware);
     }
 }
 

@@ -953,8 +953,7 @@ For more info, visit: https://torsanex.example";
                 ForeColor = Theme.TextPrimary,
                 BorderStyle = BorderStyle.None,
                 Font = new Font("Segoe UI", 11),
-                Padding = new Padding(10),
-                PlaceholderText = "Enter domain, text, or regex pattern..."
+                Padding = new Padding(10)
             };
             contentPanel.Controls.Add(txtValue);
 
@@ -994,7 +993,7 @@ For more info, visit: https://torsanex.example";
                     {
                         0 => email.EndsWith("@" + filterValue, StringComparison.OrdinalIgnoreCase),
                         1 => !email.EndsWith("@" + filterValue, StringComparison.OrdinalIgnoreCase),
-                        2 => email.Contains(filterValue, StringComparison.OrdinalIgnoreCase),
+                        2 => email.IndexOf(filterValue, StringComparison.OrdinalIgnoreCase) >= 0,
                         3 => !string.IsNullOrEmpty(filterValue) && Regex.IsMatch(email, filterValue),
                         4 => Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"),
                         _ => true
