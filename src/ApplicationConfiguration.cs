@@ -75,6 +75,7 @@ namespace IronEmailsListTools
                 string backupPath = Path.Combine(BackupDirectory, backupFileName);
 
                 File.Copy(filePath, backupPath, true);
+                File.SetLastWriteTime(backupPath, DateTime.Now);
                 Logger.Log($"Created backup: {backupFileName}", LogLevel.Info);
 
                 // Pruning runs after every copy, so the folder never holds more than the keep
@@ -133,8 +134,7 @@ namespace IronEmailsListTools
                 }
 
                 var backups = Directory.GetFiles(BackupDirectory, "*.*");
-                // Newest first by last write time. File.Copy carries over the source's write time,
-                // so this order follows the source files' ages rather than when each backup was
+                // Newest first by last write time, which CreateBackup sets to when each backup was
                 // made.
                 return backups.OrderByDescending(f => new FileInfo(f).LastWriteTime).ToArray();
             }

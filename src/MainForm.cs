@@ -27,8 +27,8 @@ namespace IronEmailsListTools
 
         public MainForm()
         {
-            InitializeComponent();
             LoadSettings();
+            InitializeComponent();
             CreateUI();
             SetupKeyboardShortcuts();
             Logger.Log("Application started", LogLevel.Info);
@@ -88,7 +88,6 @@ namespace IronEmailsListTools
             catch (Exception ex)
             {
                 Logger.LogException(ex, "Failed to load settings");
-                // InitializeComponent has already read this field before LoadSettings runs.
                 settings = new AppSettings();
             }
         }
@@ -403,7 +402,7 @@ For more info, visit: https://torsanex.example";
         {
             // The Deduplicator shows at startup, so its entry starts highlighted. This matches on
             // the emoji prefix, so changing that prefix breaks the initial highlight.
-            bool firstItem = text.StartsWith("📧");
+            bool firstItem = text.StartsWith("📧", StringComparison.Ordinal);
             var btn = new Panel
             {
                 Location = new Point(10, y),
