@@ -104,13 +104,15 @@ namespace IronEmailsListTools
                 }
 
                 // The file about to be overwritten is backed up first, so a restore can itself be
-                // undone. That backup also triggers pruning, which may delete the oldest entries.
+                // undone. That backup also triggers pruning, which may delete the oldest entries,
+                // the one being restored among them, so its content is read before.
+                var restored = File.ReadAllBytes(backupPath);
                 if (File.Exists(destinationPath))
                 {
                     CreateBackup(destinationPath);
                 }
 
-                File.Copy(backupPath, destinationPath, true);
+                File.WriteAllBytes(destinationPath, restored);
                 Logger.Log($"Restored backup to: {destinationPath}", LogLevel.Info);
                 return true;
             }

@@ -259,7 +259,8 @@ For more info, visit: https://torsanex.example";
                 using (var brush = new LinearGradientBrush(footer.ClientRectangle,
                     Color.FromArgb(18, 18, 26), Color.FromArgb(25, 25, 35), 90f))
                     e.Graphics.FillRectangle(brush, footer.ClientRectangle);
-                e.Graphics.DrawLine(new Pen(Theme.Cyan, 1), 0, 0, footer.Width, 0);
+                using (var pen = new Pen(Theme.Cyan, 1))
+                    e.Graphics.DrawLine(pen, 0, 0, footer.Width, 0);
             };
             
             lblStatus = new Label
@@ -583,14 +584,16 @@ For more info, visit: https://torsanex.example";
                     }
                     
                     // The file work runs on a pool thread so the window stays responsive on large
-                    // lists. Labels may only be touched on the UI thread, which is why the results
-                    // go through Invoke.
+                    // lists. Controls may only be touched on the UI thread, which is why the boxes
+                    // are read before and the results go through Invoke.
+                    string input = txt1.Text, output = txt2.Text;
+                    bool ignoreCase = chk.Checked;
                     await Task.Run(() => {
-                        var emails = File.ReadAllLines(txt1.Text);
-                        var unique = chk.Checked ? 
+                        var emails = File.ReadAllLines(input);
+                        var unique = ignoreCase ? 
                             emails.Distinct(StringComparer.OrdinalIgnoreCase).ToList() : 
                             emails.Distinct().ToList();
-                        File.WriteAllLines(txt2.Text, unique);
+                        File.WriteAllLines(output, unique);
                         this.Invoke(new Action(() => {
                             // Removed is the difference of the two counts. For example, 1,200
                             // lines with 950 unique gives 250 removed.
@@ -645,7 +648,7 @@ For more info, visit: https://torsanex.example";
             contentPanel.Controls.Add(descLabel);
 
             var txt1 = AddFileInput("Email List:", 90);
-            var txt2 = AddFileInput("Output Folder:", 165);
+            var txt2 = AddFileInput("Output Folder:", 165, folder: true);
             
             // This relies on AddFileInput adding its Browse button to the panel last, so Last() is
             // the Browse button of the output-folder input. If controls are added after that call,
@@ -756,8 +759,10 @@ For more info, visit: https://torsanex.example";
                     {
                         int numFiles = int.Parse(txtFiles.Text);
                         // The per-file count is rounded up so that numFiles files can hold every
-                        // line. For example, 100 lines in 10 files gives 10 per file.
+                        // line. For example, 100 lines in 10 files gives 10 per file. Files that
+                        // would be left empty are not written: 3 lines in 5 files gives 3 files.
                         int perFile = (int)Math.Ceiling((double)emails.Length / numFiles);
+                        numFiles = Math.Min(numFiles, (int)Math.Ceiling((double)emails.Length / Math.Max(perFile, 1)));
                         for (int i = 0; i < numFiles; i++)
                         {
                             File.WriteAllLines(
@@ -1287,6 +1292,7 @@ For more info, visit: https://torsanex.example";
                     
                     var emails = File.ReadAllLines(txt1.Text);
                     var domains = emails
+                        .Where(email => email.Contains("@"))
                         .Select(email => email.Split('@').LastOrDefault())
                         .Where(domain => !string.IsNullOrWhiteSpace(domain))
                         .Distinct(StringComparer.OrdinalIgnoreCase)
@@ -1312,10 +1318,11 @@ For more info, visit: https://torsanex.example";
 
         /// <summary>
         /// This adds a label, a path box, a hidden file-info label and a Browse button at the given
-        /// y. With save set, the Browse button opens a save dialog instead of an open dialog. Later
-        /// rows need about 75 pixels of space.
+        /// y. With save set, the Browse button opens a save dialog instead of an open dialog; with
+        /// folder set, it opens none and the caller adds its folder dialog. Later rows need about
+        /// 75 pixels of space.
         /// </summary>
-        private TextBox AddFileInput(string label, int y, bool save = false)
+        private TextBox AddFileInput(string label, int y, bool save = false, bool folder = false)
         {
             var lbl = new Label 
             { 
@@ -1397,7 +1404,7 @@ For more info, visit: https://torsanex.example";
                         }
                     }
                 }
-                else
+                else if (!folder)
                 {
                     using (var dlg = new OpenFileDialog { Filter = "Text Files|*.txt|All Files|*.*", InitialDirectory = settings.LastInputFolder })
                     {

@@ -80,6 +80,14 @@ public class ServiceTests : IDisposable
 
         Assert.True(BackupManager.RestoreBackup(backup, target));
         Assert.Equal("old", File.ReadAllText(target));
+
+        // The oldest of twenty, which the backup of the file it overwrites prunes.
+        BackupManager.DeleteAllBackups();
+        var backups = Enumerable.Range(0, 20).Select(i => BackupManager.CreateBackup(Write($"b{i}.txt", $"b{i}"))).ToArray();
+        File.SetLastWriteTime(backups[0], DateTime.Now.AddHours(-1));
+
+        Assert.True(BackupManager.RestoreBackup(backups[0], target));
+        Assert.Equal("b0", File.ReadAllText(target));
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -128,6 +129,28 @@ public class ToolTests : IDisposable
         Assert.Equal(sizes, parts.Select(p => p.Length));
         Assert.Equal("u1@x.com", parts.First()[0]);
         Assert.Equal($"⚡ ✓ Split into {sizes.Length} files!", Status);
+    }
+
+    [Fact]
+    public void Splitter_OutputBrowseOpensOnlyTheFolderDialog()
+    {
+        Open(1);
+        var opened = new List<string>();
+        using (var timer = new Timer { Interval = 200 })
+        {
+            // Each dialog that opens is noted and closed.
+            timer.Tick += (s, e) => {
+                foreach (var dialog in Application.OpenForms.Cast<Form>().Where(f => f != form).ToArray())
+                {
+                    opened.Add(dialog.Text);
+                    dialog.Close();
+                }
+            };
+            timer.Start();
+            Click(Content.Controls.OfType<Button>().ElementAt(1));
+        }
+
+        Assert.Equal(new[] { "Browse For Folder" }, opened);
     }
 
     [Fact]
