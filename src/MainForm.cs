@@ -518,8 +518,8 @@ For more info, visit: https://torsanex.example";
             };
             contentPanel.Controls.Add(titleLabel);
 
-            var txt1 = AddFileInput("Input File:", 70);
-            var txt2 = AddFileInput("Output File:", 145, true);
+            var txtInput = AddFileInput("Input File:", 70);
+            var txtOutput = AddFileInput("Output File:", 145, true);
 
             var chk = new CheckBox
             {
@@ -549,14 +549,14 @@ For more info, visit: https://torsanex.example";
             btn.Click += async (s, e) => {
                 // The check catches empty paths only. Bad paths surface as exceptions inside the
                 // try block.
-                if (string.IsNullOrEmpty(txt1.Text) || string.IsNullOrEmpty(txt2.Text))
+                if (string.IsNullOrEmpty(txtInput.Text) || string.IsNullOrEmpty(txtOutput.Text))
                 {
                     ShowStatus("Please select input and output files!", Theme.ErrorColor);
                     return;
                 }
                 
                 // Validate input file
-                var validation = FileValidator.ValidateInputFile(txt1.Text);
+                var validation = FileValidator.ValidateInputFile(txtInput.Text);
                 if (!validation.IsValid)
                 {
                     ShowStatus($"Input file error: {validation.ErrorMessage}", Theme.ErrorColor);
@@ -565,7 +565,7 @@ For more info, visit: https://torsanex.example";
                 }
                 
                 // Validate output path
-                if (!FileValidator.ValidateOutputPath(txt2.Text, out string outputError))
+                if (!FileValidator.ValidateOutputPath(txtOutput.Text, out string outputError))
                 {
                     ShowStatus($"Output path error: {outputError}", Theme.ErrorColor);
                     return;
@@ -573,20 +573,20 @@ For more info, visit: https://torsanex.example";
                 
                 btn.Enabled = false;
                 ShowStatus("Processing...", Theme.InfoColor);
-                Logger.Log($"Starting deduplication: {txt1.Text}", LogLevel.Info);
+                Logger.Log($"Starting deduplication: {txtInput.Text}", LogLevel.Info);
                 
                 try
                 {
                     // Create backup if enabled
-                    if (settings.AutoBackup && File.Exists(txt2.Text))
+                    if (settings.AutoBackup && File.Exists(txtOutput.Text))
                     {
-                        BackupManager.CreateBackup(txt2.Text);
+                        BackupManager.CreateBackup(txtOutput.Text);
                     }
                     
                     // The file work runs on a pool thread so the window stays responsive on large
                     // lists. Controls may only be touched on the UI thread, which is why the boxes
                     // are read before and the results go through Invoke.
-                    string input = txt1.Text, output = txt2.Text;
+                    string input = txtInput.Text, output = txtOutput.Text;
                     bool ignoreCase = chk.Checked;
                     await Task.Run(() => {
                         var emails = File.ReadAllLines(input);
@@ -604,7 +604,7 @@ For more info, visit: https://torsanex.example";
                     });
                     
                     // Add to recent files
-                    RecentFilesManager.Add(txt2.Text, settings.MaxRecentFiles);
+                    RecentFilesManager.Add(txtOutput.Text, settings.MaxRecentFiles);
                 }
                 catch (Exception ex)
                 {
@@ -647,8 +647,8 @@ For more info, visit: https://torsanex.example";
             };
             contentPanel.Controls.Add(descLabel);
 
-            var txt1 = AddFileInput("Email List:", 90);
-            var txt2 = AddFileInput("Output Folder:", 165, folder: true);
+            var txtInput = AddFileInput("Email List:", 90);
+            var txtOutputFolder = AddFileInput("Output Folder:", 165, folder: true);
             
             // This relies on AddFileInput adding its Browse button to the panel last, so Last() is
             // the Browse button of the output-folder input. If controls are added after that call,
@@ -658,7 +658,7 @@ For more info, visit: https://torsanex.example";
                 using (var fbd = new FolderBrowserDialog())
                 {
                     if (fbd.ShowDialog() == DialogResult.OK)
-                        txt2.Text = fbd.SelectedPath;
+                        txtOutputFolder.Text = fbd.SelectedPath;
                 }
             };
 
@@ -673,7 +673,7 @@ For more info, visit: https://torsanex.example";
             };
             contentPanel.Controls.Add(modeLabel);
 
-            var rad1 = new RadioButton
+            var radPerFile = new RadioButton
             {
                 Text = "Emails Per File",
                 Location = new Point(25, 240),
@@ -694,10 +694,10 @@ For more info, visit: https://torsanex.example";
                 Font = new Font("Segoe UI", 11),
                 Padding = new Padding(10)
             };
-            contentPanel.Controls.Add(rad1);
+            contentPanel.Controls.Add(radPerFile);
             contentPanel.Controls.Add(txtCount);
 
-            var rad2 = new RadioButton
+            var radFileCount = new RadioButton
             {
                 Text = "Number of Files",
                 Location = new Point(25, 280),
@@ -718,27 +718,27 @@ For more info, visit: https://torsanex.example";
                 Padding = new Padding(10),
                 Enabled = false
             };
-            contentPanel.Controls.Add(rad2);
+            contentPanel.Controls.Add(radFileCount);
             contentPanel.Controls.Add(txtFiles);
 
-            // Only the input that belongs to the selected mode is editable. rad2 needs no handler
-            // of its own because the two radio buttons toggle together.
-            rad1.CheckedChanged += (s, e) => { txtCount.Enabled = rad1.Checked; txtFiles.Enabled = !rad1.Checked; };
+            // Only the input that belongs to the selected mode is editable. radFileCount needs no
+            // handler of its own because the two radio buttons toggle together.
+            radPerFile.CheckedChanged += (s, e) => { txtCount.Enabled = radPerFile.Checked; txtFiles.Enabled = !radPerFile.Checked; };
 
             var btnStart = AddButton("▶ START SPLITTING", 25, 330, 180);
             btnStart.Click += (s, e) => {
-                if (string.IsNullOrEmpty(txt1.Text) || string.IsNullOrEmpty(txt2.Text))
+                if (string.IsNullOrEmpty(txtInput.Text) || string.IsNullOrEmpty(txtOutputFolder.Text))
                 {
                     ShowStatus("Select files!", Theme.ErrorColor);
                     return;
                 }
                 try
                 {
-                    var emails = File.ReadAllLines(txt1.Text);
-                    string baseName = Path.GetFileNameWithoutExtension(txt1.Text);
-                    Directory.CreateDirectory(txt2.Text);
+                    var emails = File.ReadAllLines(txtInput.Text);
+                    string baseName = Path.GetFileNameWithoutExtension(txtInput.Text);
+                    Directory.CreateDirectory(txtOutputFolder.Text);
                     
-                    if (rad1.Checked)
+                    if (radPerFile.Checked)
                     {
                         int perFile = int.Parse(txtCount.Text);
                         // This rounds up so the remainder gets its own file. For example, 25,000
@@ -750,7 +750,7 @@ For more info, visit: https://torsanex.example";
                             // example "list_part1.txt". Existing files with the same name are
                             // overwritten.
                             File.WriteAllLines(
-                                Path.Combine(txt2.Text, $"{baseName}_part{i + 1}.txt"), 
+                                Path.Combine(txtOutputFolder.Text, $"{baseName}_part{i + 1}.txt"), 
                                 emails.Skip(i * perFile).Take(perFile));
                         }
                         ShowStatus($"✓ Split into {totalFiles} files!", Theme.SuccessColor);
@@ -766,7 +766,7 @@ For more info, visit: https://torsanex.example";
                         for (int i = 0; i < numFiles; i++)
                         {
                             File.WriteAllLines(
-                                Path.Combine(txt2.Text, $"{baseName}_part{i + 1}.txt"), 
+                                Path.Combine(txtOutputFolder.Text, $"{baseName}_part{i + 1}.txt"), 
                                 emails.Skip(i * perFile).Take(perFile));
                         }
                         ShowStatus($"✓ Split into {numFiles} files!", Theme.SuccessColor);
@@ -904,8 +904,8 @@ For more info, visit: https://torsanex.example";
             };
             contentPanel.Controls.Add(descLabel);
 
-            var txt1 = AddFileInput("Input File:", 85);
-            var txt2 = AddFileInput("Output File:", 160, true);
+            var txtInput = AddFileInput("Input File:", 85);
+            var txtOutput = AddFileInput("Output File:", 160, true);
 
             var filterLabel = new Label
             {
@@ -981,14 +981,14 @@ For more info, visit: https://torsanex.example";
 
             var btnStart = AddButton("▶ START FILTERING", 25, 395, 180);
             btnStart.Click += (s, e) => {
-                if (string.IsNullOrEmpty(txt1.Text) || string.IsNullOrEmpty(txt2.Text))
+                if (string.IsNullOrEmpty(txtInput.Text) || string.IsNullOrEmpty(txtOutput.Text))
                 {
                     ShowStatus("Select files!", Theme.ErrorColor);
                     return;
                 }
                 try
                 {
-                    var emails = File.ReadAllLines(txt1.Text);
+                    var emails = File.ReadAllLines(txtInput.Text);
                     string filterValue = txtValue.Text.Trim();
                     int filterType = cmbType.SelectedIndex;
                     // The numbers in this switch are the item positions in cmbType. Reordering the
@@ -1002,7 +1002,7 @@ For more info, visit: https://torsanex.example";
                         4 => Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"),
                         _ => true
                     }).ToList();
-                    File.WriteAllLines(txt2.Text, filtered);
+                    File.WriteAllLines(txtOutput.Text, filtered);
                     stats.Text = $"Input: {emails.Length:N0}  |  Filtered: {filtered.Count:N0}";
                     ShowStatus("✓ Filtering complete!", Theme.SuccessColor);
                 }
@@ -1036,8 +1036,8 @@ For more info, visit: https://torsanex.example";
             };
             contentPanel.Controls.Add(descLabel);
 
-            var txt1 = AddFileInput("Input File:", 85);
-            var txt2 = AddFileInput("Output File:", 160, true);
+            var txtInput = AddFileInput("Input File:", 85);
+            var txtOutput = AddFileInput("Output File:", 160, true);
 
             var optionsLabel = new Label
             {
@@ -1050,7 +1050,7 @@ For more info, visit: https://torsanex.example";
             };
             contentPanel.Controls.Add(optionsLabel);
 
-            var chk1 = new CheckBox
+            var chkRemoveEmpty = new CheckBox
             {
                 Text = "Remove empty lines",
                 Location = new Point(25, 250),
@@ -1060,9 +1060,9 @@ For more info, visit: https://torsanex.example";
                 Checked = true,
                 BackColor = Color.Transparent
             };
-            contentPanel.Controls.Add(chk1);
+            contentPanel.Controls.Add(chkRemoveEmpty);
 
-            var chk2 = new CheckBox
+            var chkRemoveInvalid = new CheckBox
             {
                 Text = "Remove invalid email syntax",
                 Location = new Point(25, 280),
@@ -1072,9 +1072,9 @@ For more info, visit: https://torsanex.example";
                 Checked = true,
                 BackColor = Color.Transparent
             };
-            contentPanel.Controls.Add(chk2);
+            contentPanel.Controls.Add(chkRemoveInvalid);
 
-            var chk3 = new CheckBox
+            var chkRemoveDuplicates = new CheckBox
             {
                 Text = "Remove duplicates",
                 Location = new Point(300, 250),
@@ -1084,9 +1084,9 @@ For more info, visit: https://torsanex.example";
                 Checked = true,
                 BackColor = Color.Transparent
             };
-            contentPanel.Controls.Add(chk3);
+            contentPanel.Controls.Add(chkRemoveDuplicates);
 
-            var chk4 = new CheckBox
+            var chkTrim = new CheckBox
             {
                 Text = "Trim whitespace",
                 Location = new Point(300, 280),
@@ -1096,7 +1096,7 @@ For more info, visit: https://torsanex.example";
                 Checked = true,
                 BackColor = Color.Transparent
             };
-            contentPanel.Controls.Add(chk4);
+            contentPanel.Controls.Add(chkTrim);
 
             var stats = new Label
             {
@@ -1111,27 +1111,27 @@ For more info, visit: https://torsanex.example";
 
             var btnStart = AddButton("▶ START CLEANING", 25, 360, 180);
             btnStart.Click += (s, e) => {
-                if (string.IsNullOrEmpty(txt1.Text) || string.IsNullOrEmpty(txt2.Text))
+                if (string.IsNullOrEmpty(txtInput.Text) || string.IsNullOrEmpty(txtOutput.Text))
                 {
                     ShowStatus("Select files!", Theme.ErrorColor);
                     return;
                 }
                 try
                 {
-                    var emails = File.ReadAllLines(txt1.Text).ToList();
+                    var emails = File.ReadAllLines(txtInput.Text).ToList();
                     int originalCount = emails.Count;
 
                     // Trimming runs first so that lines made only of spaces count as empty, and
                     // padded addresses still pass the syntax check and compare equal when
                     // deduplicated.
-                    if (chk4.Checked) emails = emails.Select(em => em.Trim()).ToList();
-                    if (chk1.Checked) emails = emails.Where(em => !string.IsNullOrWhiteSpace(em)).ToList();
-                    if (chk2.Checked) emails = emails.Where(em => Regex.IsMatch(em, @"^[^@\s]+@[^@\s]+\.[^@\s]+$")).ToList();
+                    if (chkTrim.Checked) emails = emails.Select(em => em.Trim()).ToList();
+                    if (chkRemoveEmpty.Checked) emails = emails.Where(em => !string.IsNullOrWhiteSpace(em)).ToList();
+                    if (chkRemoveInvalid.Checked) emails = emails.Where(em => Regex.IsMatch(em, @"^[^@\s]+@[^@\s]+\.[^@\s]+$")).ToList();
                     // Deduplication runs last, so it sees only entries that survived the earlier
                     // steps.
-                    if (chk3.Checked) emails = emails.Distinct(StringComparer.OrdinalIgnoreCase).ToList();
+                    if (chkRemoveDuplicates.Checked) emails = emails.Distinct(StringComparer.OrdinalIgnoreCase).ToList();
 
-                    File.WriteAllLines(txt2.Text, emails);
+                    File.WriteAllLines(txtOutput.Text, emails);
                     // Removed counts the lines dropped by every enabled step together.
                     stats.Text = $"Original: {originalCount:N0}  |  Cleaned: {emails.Count:N0}  |  Removed: {originalCount - emails.Count:N0}";
                     ShowStatus("✓ Cleaning complete!", Theme.SuccessColor);
@@ -1166,9 +1166,9 @@ For more info, visit: https://torsanex.example";
             };
             contentPanel.Controls.Add(descLabel);
 
-            var txt1 = AddFileInput("Main List (Keep):", 85);
-            var txt2 = AddFileInput("Remove List (Subtract):", 160);
-            var txt3 = AddFileInput("Output File:", 235, true);
+            var txtMain = AddFileInput("Main List (Keep):", 85);
+            var txtRemove = AddFileInput("Remove List (Subtract):", 160);
+            var txtOutput = AddFileInput("Output File:", 235, true);
 
             var chkCase = new CheckBox
             {
@@ -1195,15 +1195,15 @@ For more info, visit: https://torsanex.example";
 
             var btnStart = AddButton("▶ START PROCESSING", 25, 375, 200);
             btnStart.Click += (s, e) => {
-                if (string.IsNullOrEmpty(txt1.Text) || string.IsNullOrEmpty(txt2.Text) || string.IsNullOrEmpty(txt3.Text))
+                if (string.IsNullOrEmpty(txtMain.Text) || string.IsNullOrEmpty(txtRemove.Text) || string.IsNullOrEmpty(txtOutput.Text))
                 {
                     ShowStatus("Select all files!", Theme.ErrorColor);
                     return;
                 }
                 try
                 {
-                    var mainList = File.ReadAllLines(txt1.Text);
-                    var removeList = File.ReadAllLines(txt2.Text);
+                    var mainList = File.ReadAllLines(txtMain.Text);
+                    var removeList = File.ReadAllLines(txtRemove.Text);
 
                     // The comparer is fixed when the set is built, so the checkbox decides how
                     // every lookup compares.
@@ -1214,7 +1214,7 @@ For more info, visit: https://torsanex.example";
                     // Only entries that appear in the remove list are dropped. Duplicates within
                     // the main list stay, and the main list keeps its order.
                     var result = mainList.Where(em => !removeSet.Contains(em)).ToList();
-                    File.WriteAllLines(txt3.Text, result);
+                    File.WriteAllLines(txtOutput.Text, result);
                     stats.Text = $"Main: {mainList.Length:N0}  |  Remove: {removeList.Length:N0}  |  Result: {result.Count:N0}  |  Removed: {mainList.Length - result.Count:N0}";
                     ShowStatus("✓ Processing complete!", Theme.SuccessColor);
                 }
@@ -1248,8 +1248,8 @@ For more info, visit: https://torsanex.example";
             };
             contentPanel.Controls.Add(descLabel);
 
-            var txt1 = AddFileInput("Email List File:", 85);
-            var txt2 = AddFileInput("Output Domains File:", 160, true);
+            var txtInput = AddFileInput("Email List File:", 85);
+            var txtOutput = AddFileInput("Output Domains File:", 160, true);
 
             var stats = new Label
             {
@@ -1265,14 +1265,14 @@ For more info, visit: https://torsanex.example";
             var btnExtract = AddButton("▶ EXTRACT DOMAINS", 25, 260, 200, "Extract all unique domains from email list");
             btnExtract.BackColor = Theme.Orange;
             btnExtract.Click += (s, e) => {
-                if (string.IsNullOrEmpty(txt1.Text) || string.IsNullOrEmpty(txt2.Text))
+                if (string.IsNullOrEmpty(txtInput.Text) || string.IsNullOrEmpty(txtOutput.Text))
                 {
                     ShowStatus("Please select input and output files!", Theme.ErrorColor);
                     return;
                 }
                 
                 // Validate input file
-                var validation = FileValidator.ValidateInputFile(txt1.Text);
+                var validation = FileValidator.ValidateInputFile(txtInput.Text);
                 if (!validation.IsValid)
                 {
                     ShowStatus($"Input file error: {validation.ErrorMessage}", Theme.ErrorColor);
@@ -1280,7 +1280,7 @@ For more info, visit: https://torsanex.example";
                 }
                 
                 // Validate output path
-                if (!FileValidator.ValidateOutputPath(txt2.Text, out string outputError))
+                if (!FileValidator.ValidateOutputPath(txtOutput.Text, out string outputError))
                 {
                     ShowStatus($"Output path error: {outputError}", Theme.ErrorColor);
                     return;
@@ -1288,9 +1288,9 @@ For more info, visit: https://torsanex.example";
                 
                 try
                 {
-                    Logger.Log($"Starting domain extraction: {txt1.Text}", LogLevel.Info);
+                    Logger.Log($"Starting domain extraction: {txtInput.Text}", LogLevel.Info);
                     
-                    var emails = File.ReadAllLines(txt1.Text);
+                    var emails = File.ReadAllLines(txtInput.Text);
                     var domains = emails
                         .Where(email => email.Contains("@"))
                         .Select(email => email.Split('@').LastOrDefault())
@@ -1299,14 +1299,14 @@ For more info, visit: https://torsanex.example";
                         .OrderBy(domain => domain)
                         .ToArray();
                     
-                    File.WriteAllLines(txt2.Text, domains);
+                    File.WriteAllLines(txtOutput.Text, domains);
                     
                     stats.Text = $"Emails: {emails.Length:N0}  |  Unique Domains: {domains.Length:N0}";
                     ShowStatus($"✓ Extracted {domains.Length:N0} unique domains!", Theme.SuccessColor);
                     Logger.Log($"Domain extraction complete: {domains.Length} domains", LogLevel.Info);
                     
                     // Add to recent files
-                    RecentFilesManager.Add(txt2.Text, settings.MaxRecentFiles);
+                    RecentFilesManager.Add(txtOutput.Text, settings.MaxRecentFiles);
                 }
                 catch (Exception ex)
                 {
