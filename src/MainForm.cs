@@ -219,7 +219,7 @@ For more info, visit: https://torsanex.example";
                     e.Graphics.FillPath(brush, path);
             };
 
-            var menuItems = new[]
+            var menuItems = new (string Title, string Description)[]
             {
                 ("📧 Deduplicator", "Remove duplicates"),
                 ("✂️ Splitter", "Split into files"),
@@ -233,7 +233,7 @@ For more info, visit: https://torsanex.example";
             for (int i = 0; i < menuItems.Length; i++)
             {
                 // Items are spaced 65 pixels apart and are 62 pixels tall, leaving a 3-pixel gap.
-                var btn = CreateMenuBtn(menuItems[i].Item1, menuItems[i].Item2, 15 + (i * 65));
+                var btn = CreateMenuBtn(menuItems[i].Title, menuItems[i].Description, 15 + (i * 65));
                 sidebar.Controls.Add(btn);
             }
             this.Controls.Add(sidebar);
@@ -1509,16 +1509,16 @@ For more info, visit: https://torsanex.example";
         }
 
         /// <summary>
-        /// The radius is passed as the size of the arc's bounding box, so the visible corner radius
+        /// The diameter is the size of each corner arc's bounding box, so the visible corner radius
         /// is half of it. For example, 12 gives corners with a 6-pixel radius.
         /// </summary>
-        private GraphicsPath GetRoundedRect(Rectangle bounds, int radius)
+        private GraphicsPath GetRoundedRect(Rectangle bounds, int diameter)
         {
             var path = new GraphicsPath();
-            path.AddArc(bounds.Left, bounds.Top, radius, radius, 180, 90);
-            path.AddArc(bounds.Right - radius, bounds.Top, radius, radius, 270, 90);
-            path.AddArc(bounds.Right - radius, bounds.Bottom - radius, radius, radius, 0, 90);
-            path.AddArc(bounds.Left, bounds.Bottom - radius, radius, radius, 90, 90);
+            path.AddArc(bounds.Left, bounds.Top, diameter, diameter, 180, 90);
+            path.AddArc(bounds.Right - diameter, bounds.Top, diameter, diameter, 270, 90);
+            path.AddArc(bounds.Right - diameter, bounds.Bottom - diameter, diameter, diameter, 0, 90);
+            path.AddArc(bounds.Left, bounds.Bottom - diameter, diameter, diameter, 90, 90);
             path.CloseFigure();
             return path;
         }
