@@ -501,7 +501,7 @@ For more info, visit: https://torsanex.example";
             return btn;
         }
 
-        private async void LoadDeduplicator()
+        private void LoadDeduplicator()
         {
             // Each tool clears the panel and rebuilds its controls, so no input from a previous
             // tool survives a switch.
@@ -1471,9 +1471,9 @@ For more info, visit: https://torsanex.example";
                 // base, and every hover would make the button lighter again. Callers that recolour
                 // a button after creating it, like the red Clear button, rely on this to change
                 // its resting colour.
-                if (s is Button button && !btn.ClientRectangle.Contains(btn.PointToClient(Cursor.Position)))
+                if (!btn.ClientRectangle.Contains(btn.PointToClient(Cursor.Position)))
                 {
-                    originalColor = button.BackColor;
+                    originalColor = btn.BackColor;
                 }
             };
             
