@@ -146,7 +146,7 @@ namespace IronEmailsListTools
                 {
                     int sampleLines = 100;
                     int actualLines = 0;
-                    long totalChars = 0;
+                    long totalBytes = 0;
 
                     for (int i = 0; i < sampleLines && !reader.EndOfStream; i++)
                     {
@@ -157,11 +157,11 @@ namespace IronEmailsListTools
                             // Bytes are counted as UTF-8 plus the platform newline length. Files
                             // with other encodings or "\n"-only line endings make the estimate
                             // differ.
-                            totalChars += System.Text.Encoding.UTF8.GetByteCount(line) + Environment.NewLine.Length;
+                            totalBytes += System.Text.Encoding.UTF8.GetByteCount(line) + Environment.NewLine.Length;
                         }
                     }
 
-                    if (actualLines == 0 || totalChars == 0)
+                    if (actualLines == 0 || totalBytes == 0)
                     {
                         return 0;
                     }
@@ -169,7 +169,7 @@ namespace IronEmailsListTools
                     FileInfo info = new FileInfo(filePath);
                     // Example: 100 sampled lines totalling 3,000 bytes give 30 bytes per line, so
                     // a 60,000,000-byte file is estimated at 2,000,000 lines.
-                    double avgBytesPerLine = (double)totalChars / actualLines;
+                    double avgBytesPerLine = (double)totalBytes / actualLines;
                     return (int)(info.Length / avgBytesPerLine);
                 }
             }
